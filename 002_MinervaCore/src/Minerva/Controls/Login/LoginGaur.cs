@@ -1,0 +1,14 @@
+using AutoUpdater;
+using Eto.Drawing;
+using Eto.Forms;
+using Minerva.Controls;
+using MinervaLib.MicrosoftGraph;
+using MinervaLib.Gaur;
+using MinervaLib.UserSettings;
+using MinervaLib.WebUntis;
+using MinervaCore.Controls;
+using MinervaCore.Framework;
+
+namespace Minerva.Controls.Login
+{
+}
