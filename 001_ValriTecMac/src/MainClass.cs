@@ -30,7 +30,7 @@ namespace ValriTec.Mac
 
             var app = new Eto.Forms.Application(platform);
 
-            app.Run(new MinervaCore.Controls.MainForm(args));
+            app.Run(new MinervaCore.Controls.MainWindow(args));
             }
             catch (Exception ex)
             {

@@ -41,9 +41,7 @@ namespace AutoUpdater
                 // does not depend on the working directory.
                 var applicationDirectory = Path.GetDirectoryName(AppContext.BaseDirectory);
                 string fileName = applicationDirectory + Path.DirectorySeparatorChar + "AutoUpdater.exe";
-                // This writes proc's start info, which the Unix branch never fills, so it prints
-                // an empty command.
-                Console.WriteLine(proc.StartInfo.FileName + " " + proc.StartInfo.Arguments + "...");
+                Console.WriteLine("mono " + fileName + " " + processName + " " + programUpdateId + "...");
 
                 ProcessStartInfo startInfo = new ProcessStartInfo()
                 {

@@ -1,4 +1,3 @@
-using MinervaLib.CampusEsken;
 using MinervaLib.TorleZa;
 using MinervaLib.Utils;
 using System.Net;
@@ -114,7 +113,7 @@ namespace Api
 		public async Task<List<GradesRecord>> GetGradesRecords(int year)
 		{
 			var apiUrl = year == 0 ? FullApiUri(ApiQueryAllGradesRecords) : FullApiUri(string.Format(ApiQueryGradesRecords, year));
-			var request = MinervaLib.TorleZa.Http.CreateGetRequest(apiUrl, m_cookies);
+			var request = MinervaLib.Utils.Http.CreateGetRequest(apiUrl, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			var responseString = await result.Content.ReadAsStringAsync();
@@ -132,7 +131,7 @@ namespace Api
 				{ QueryParameterYear, year != 0 ? year.ToString() : (DateTime.Now.Year - 1).ToString() },
 				{ QueryParameterXml, GradesRecord.ToXml(gradesRecords) }
 			};
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -150,7 +149,7 @@ namespace Api
 				{ QueryParameterEmail, email },
 				{ QueryParameterYear, year.ToString() }
 			};
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -159,7 +158,7 @@ namespace Api
 		public async Task<List<Report>> GetReports(int year)
 		{
 			var apiUrl = year == 0 ? FullApiUri(ApiQueryAllReports) : FullApiUri(string.Format(ApiQueryReports, year));
-			var request = MinervaLib.TorleZa.Http.CreateGetRequest(apiUrl, m_cookies);
+			var request = MinervaLib.Utils.Http.CreateGetRequest(apiUrl, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			var responseString = await result.Content.ReadAsStringAsync();
@@ -182,7 +181,7 @@ namespace Api
 				{ QueryParameterType, Report.TypeAsString(report.ReportType) },
 				{ QueryParameterXml, report.ToXml() }
 			};
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -202,7 +201,7 @@ namespace Api
 				{ QueryParameterReportId, report.ReportId() },
 				{ QueryParameterType, Report.TypeAsString(report.ReportType) }
 			};
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -217,7 +216,7 @@ namespace Api
 				{ QueryParameterSource, source },
 				{ QueryParameterMessage, message }
 			};
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -245,7 +244,7 @@ namespace Api
 				{ QueryParameterYear, courseYear.ToString() }
 			};
 			var apiUri = ApiGetConfigItem;
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies, Encoding.UTF8);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies, Encoding.UTF8);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var response = await m_client.SendAsync(request);
 			var result = await response.Content.ReadAsStringAsync();
@@ -258,7 +257,7 @@ namespace Api
 			postParameters[QueryParameterId] = ToString(itemId);
 			postParameters[QueryParameterContent] = xmlContent;
 			var apiUri = FullApiUri(ApiAddConfigItem);
-			var request = MinervaLib.TorleZa.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
+			var request = MinervaLib.Utils.Http.CreatePostRequest(apiUri, postParameters, m_cookies);
 			await ApiServer.MinTimeBetweenQueries.Await();
 			var result = await m_client.SendAsync(request);
 			_ = await result.Content.ReadAsStringAsync();
@@ -269,7 +268,7 @@ namespace Api
 			string responseString = null;
 			try
 			{
-				var request = MinervaLib.TorleZa.Http.CreatePostRequest(targetApiUri, postParameters, m_cookies);
+				var request = MinervaLib.Utils.Http.CreatePostRequest(targetApiUri, postParameters, m_cookies);
 				await ApiServer.MinTimeBetweenQueries.Await();
 				var result = await m_client.SendAsync(request);
 				responseString = await result.Content.ReadAsStringAsync();
@@ -280,7 +279,7 @@ namespace Api
 				try
 				{
 					LastError = e.ToString();
-					var request = MinervaLib.TorleZa.Http.CreatePostRequest(targetApiUri, postParameters, m_cookies);
+					var request = MinervaLib.Utils.Http.CreatePostRequest(targetApiUri, postParameters, m_cookies);
 					await ApiServer.MinTimeBetweenQueries.Await();
 					var result = await m_client.SendAsync(request);
 					responseString = await result.Content.ReadAsStringAsync();
@@ -464,7 +463,7 @@ namespace Api
 		{
 			try
 			{
-				var request = MinervaLib.TorleZa.Http.CreatePostRequest(
+				var request = MinervaLib.Utils.Http.CreatePostRequest(
 					ApiValidatePassword,
 					new Dictionary<string, string>
 					{{ QueryParameterUser, userId }, { QueryParameterPassword, password }},
@@ -494,7 +493,7 @@ namespace Api
 		{
 			try
 			{
-				var request = MinervaLib.TorleZa.Http.CreatePostRequest(
+				var request = MinervaLib.Utils.Http.CreatePostRequest(
 					ApiAddUser,
 					new Dictionary<string, string>
 					{{ QueryParameterUser, userId }, { QueryParameterPassword, password }},
@@ -525,7 +524,7 @@ namespace Api
 		{
 			try
 			{
-				var request = MinervaLib.TorleZa.Http.CreatePostRequest(
+				var request = MinervaLib.Utils.Http.CreatePostRequest(
 					ApiDeleteUser,
 					new Dictionary<string, string>
 					{{ QueryParameterUser, userId }},

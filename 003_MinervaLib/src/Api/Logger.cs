@@ -1,4 +1,3 @@
-using MinervaLib.CampusEsken;
 using MinervaLib.TorleZa;
 
 namespace Api

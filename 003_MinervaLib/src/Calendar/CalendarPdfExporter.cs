@@ -149,7 +149,7 @@ namespace MinervaLib.Calendar
             try
             {
                 PdfDocument pdf = new PdfDocument(useAutoNumbering: true);
-                pdf.SetProperties("Calendar", "Minerva", userEmail, $"Calendar created with Minerva v{ Versions.GetExecutingModuleVersion() }");
+                pdf.SetProperties("Calendar", "Minerva", userEmail, $"Calendar created with Minerva v{ RunningModule.Version() }");
                 DateTime date = start;
                 int currentPage = 1;
 

@@ -37,11 +37,6 @@ namespace MinervaLib.Elia
                     currentNumWords += 1;
                 }
 
-                if (currentString == null)
-                    currentString = "" + source[i];
-                else
-                    currentString += source[i];
-
                 // A chunk is cut at the first non-delimiter after a sentence end, so that
                 // character begins the next chunk. With a minimum of 2, "A b. C d." gives "A b."
                 // and " C d.".
@@ -51,6 +46,11 @@ namespace MinervaLib.Elia
                     currentString = null;
                     currentNumWords = 0;
                 }
+
+                if (currentString == null)
+                    currentString = "" + source[i];
+                else
+                    currentString += source[i];
 
                 wasWordDelimiter = isWordDelimiter;
                 wasSentenceDelimiter = isSentenceDelimiter;

@@ -13,7 +13,7 @@ public class CoordinationDates
 			return true;
 		
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when <= new DateTime(reportCourseYear + 1, 11, 30))
+		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 11, 30))
 			return true;
 
 		return false;
@@ -28,7 +28,7 @@ public class CoordinationDates
 			return true;
 
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when <= new DateTime(reportCourseYear + 1, 12, 14))
+		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 14))
 			return true;
 
 		return false;
@@ -42,7 +42,7 @@ public class CoordinationDates
 			return true;
 
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when <= new DateTime(reportCourseYear + 1, 12, 21))
+		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 21))
 			return true;
 
 		return false;

@@ -1,5 +1,4 @@
 using MinervaLib.Common;
-using MinervaLib.DataProviders;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -24,7 +24,7 @@ namespace MinervaCore.Framework
             m_onTextChanged = onTextChanged;
             Orientation = Orientation.Horizontal;
             VerticalContentAlignment = VerticalAlignment.Center;
-            m_textBox = new TextBox() { Style = Styles.Names.PropertyValue.ToString(), Size = new Size(150, -1), TextAlignment = TextAlignment.Left };
+            m_textBox = new TextBox() { Style = Framework.Styles.Names.PropertyValue.ToString(), Size = new Size(150, -1), TextAlignment = TextAlignment.Left };
             m_textBox.TextChanged += OnTextBoxTextChanged;
             ImageView image = Utils.ImageViewFromBitmap(Resources.magnify, new Size(20, 20));
             Items.Add(m_textBox);

@@ -21,7 +21,7 @@ namespace MinervaCore.Framework
             Size size = new Size(sizeX, sizeY);
             m_imageView = Utils.ImageViewFromBitmap(bitmap, size);
             m_imageView.BackgroundColor = Colors.Transparent;
-            m_imageView.Style = Styles.Names.MouseOffButton.ToString();
+            m_imageView.Style = Framework.Styles.Names.MouseOffButton.ToString();
             // With a null action no MouseDown handler is added, but the hover styling still works.
             if (onButtonClicked != null)
             {
@@ -35,12 +35,12 @@ namespace MinervaCore.Framework
 
         private void OnMouseOver(object sender, EventArgs args)
         {
-            Style = Styles.Names.MouseOnButton.ToString();
+            Style = Framework.Styles.Names.MouseOnButton.ToString();
         }
 
         private void OnMouseLeave(object sender, EventArgs args)
         {
-            Style = Styles.Names.MouseOffButton.ToString();
+            Style = Framework.Styles.Names.MouseOffButton.ToString();
         }
 
         private void Clicked(object sender, MouseEventArgs e)

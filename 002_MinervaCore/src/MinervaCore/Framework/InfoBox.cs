@@ -23,7 +23,7 @@ namespace MinervaCore.Framework
         public InfoBox(Control parent, Type type, string text, double relWidth = 1.0)
         {
             Stack = new StackLayout() { Orientation = Orientation.Horizontal };
-            Stack.Style = Styles.Names.InfoText.ToString();
+            Stack.Style = Framework.Styles.Names.InfoText.ToString();
             Stack.Spacing = 4;
 
             ImageView image = null;
@@ -58,7 +58,7 @@ namespace MinervaCore.Framework
                 }
             }
 
-            m_label = new Label { Width = maxWidth, Style = Styles.Names.InfoText.ToString(), Text = text };
+            m_label = new Label { Width = maxWidth, Style = Framework.Styles.Names.InfoText.ToString(), Text = text };
 
             Stack.Items.Add(m_label);
             Content = Stack;

@@ -47,14 +47,14 @@ namespace MinervaCore.Framework
             // Fixed 300-pixel width with -1 height, so the height follows the text.
             m_title.Size = new Size(300, -1);
             m_title.TextAlignment = TextAlignment.Right;
-            m_title.Font = new Font(Styles.MainFont(), 11, FontStyle.Bold);
+            m_title.Font = new Font(Framework.Styles.MainFont(), 11, FontStyle.Bold);
             m_title.Text = title;
             m_subTitle = new Label() { VerticalAlignment = VerticalAlignment.Center };
             m_subTitle.Size = new Size(300, -1);
             m_subTitle.TextAlignment = TextAlignment.Right;
-            m_subTitle.Font = new Font(Styles.MainFont(), 11, FontStyle.Italic);
+            m_subTitle.Font = new Font(Framework.Styles.MainFont(), 11, FontStyle.Italic);
             m_subTitle.Text = subtitle;
-            m_button = new ImageButton(bitmap, 32, 32, onButtonPressed) { Style = Styles.Names.PropertyValue.ToString() };
+            m_button = new ImageButton(bitmap, 32, 32, onButtonPressed) { Style = Framework.Styles.Names.PropertyValue.ToString() };
             StackLayout layout = new StackLayout() { Orientation = Orientation.Vertical, HorizontalContentAlignment = HorizontalAlignment.Right };
             layout.Items.Add(m_title);
             layout.Items.Add(m_subTitle);

@@ -34,13 +34,13 @@ namespace MinervaCore.Framework
         public LabeledBool()
         {
             m_label = new Label() { VerticalAlignment = VerticalAlignment.Center };
-            m_label.Style = Styles.Names.PropertyLabel.ToString();
+            m_label.Style = Framework.Styles.Names.PropertyLabel.ToString();
             // The label and the check box plus a 10-pixel gap together take DefaultLabelSize, so
             // the boxes line up with the other rows.
             m_label.Size = new Size(DefaultLabelSize - DefaultCheckSize - 10, -1);
             m_label.TextAlignment = TextAlignment.Right;
 
-            m_check = new CheckBox() { Style = Styles.Names.PropertyValue.ToString() };
+            m_check = new CheckBox() { Style = Framework.Styles.Names.PropertyValue.ToString() };
             m_check.Size = new Size(DefaultCheckSize, DefaultCheckSize);
 
             Items.Add(m_label);

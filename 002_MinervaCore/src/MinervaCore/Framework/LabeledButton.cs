@@ -35,11 +35,11 @@ namespace MinervaCore.Framework
         public LabeledButton(byte[] bitmap, Action onButtonPressed, string labelText)
         {
             m_label = new Label() { VerticalAlignment = VerticalAlignment.Center };
-            m_label.Style = Styles.Names.PropertyLabel.ToString();
+            m_label.Style = Framework.Styles.Names.PropertyLabel.ToString();
             m_label.Size = new Size(DefaultLabelSize - DefaultButtonSize - 10, -1);
             m_label.TextAlignment = TextAlignment.Right;
             m_label.Text = labelText;
-            m_button = new ImageButton(bitmap, DefaultButtonSize, DefaultButtonSize, onButtonPressed) { Style = Styles.Names.PropertyValue.ToString() };
+            m_button = new ImageButton(bitmap, DefaultButtonSize, DefaultButtonSize, onButtonPressed) { Style = Framework.Styles.Names.PropertyValue.ToString() };
 
             Items.Add(m_label);
             Items.Add(m_button);

@@ -96,11 +96,11 @@ namespace MinervaCore.Framework
         {
             if (valid)
             {
-                m_label.TextColor = Styles.Valid;
+                m_label.TextColor = Framework.Styles.Valid;
             }
             else
             {
-                m_label.TextColor = Styles.Invalid;
+                m_label.TextColor = Framework.Styles.Invalid;
             }
         }
 

@@ -18,22 +18,19 @@ namespace MinervaCore.Framework
 
         public override bool IsValid()
         {
-            // Validation uses Numbers.TryParseDouble but Value uses Double.TryParse, so a value
-            // that validates may still give 0.
             bool valid = Numbers.TryParseDouble(TextBox.Text, out _);
-            if (valid) m_label.TextColor = Styles.Valid;
-            else m_label.TextColor = Styles.Invalid;
+            if (valid) m_label.TextColor = Framework.Styles.Valid;
+            else m_label.TextColor = Framework.Styles.Invalid;
             return valid;
         }
 
         /// <summary>
-        /// Returns 0 for text Double.TryParse cannot parse, so it cannot be told apart from an
-        /// entered 0.
+        /// Returns 0 for text that is not valid, so it cannot be told apart from an entered 0.
         /// </summary>
         public double Value()
         {
             double result;
-            if (Double.TryParse(TextBox.Text, out result))
+            if (Numbers.TryParseDouble(TextBox.Text, out result))
             {
                 return result;
             }

@@ -2,7 +2,6 @@ using AutoUpdater;
 using Eto.Drawing;
 using Eto.Forms;
 using Minerva.Controls;
-using MinervaLib.MicrosoftGraph;
 using MinervaLib.Gaur;
 using MinervaLib.UserSettings;
 using MinervaLib.WebUntis;

@@ -1,0 +1,9 @@
+namespace MinervaLib.TorleZa
+{
+    public enum Language
+    {
+        Castellano,
+        English,
+        Euskera,
+    }
+}
