@@ -30,8 +30,13 @@ namespace Servers
                     return Results.Text("Error: not signed in.", statusCode: 401);
                 var taught = root.Elements("Degree").Any(d => (string)d.Attribute("Code") == degree && (string)d.Attribute("Center") == center
                     && ((string)d.Attribute("Subjects")).Split(' ').Contains(subject));
-                var guide = root.Elements("SubjectGuide").FirstOrDefault(s => (string)s.Attribute("Subject") == subject && (int)s.Attribute("Year") == year);
-                return taught && guide != null ? Results.Content(guide.ToString(), "application/xml; charset=utf-8") : Results.NotFound();
+                var guide = root.Elements("SubjectGuide").FirstOrDefault(s => (string)s.Attribute("Subject") == subject);
+                if (!taught || guide == null)
+                    return Results.NotFound();
+                // The stored guide stands for the subject's guide of whichever year is asked for.
+                guide = new XElement(guide);
+                guide.SetAttributeValue("Year", year);
+                return Results.Content(guide.ToString(), "application/xml; charset=utf-8");
             });
         }
     }

@@ -74,7 +74,7 @@ namespace Minerva.Tests.Core
             using var process = Process.Start(AppHost());
             try
             {
-                Assert.True(WaitFor(() => process.HasExited || WindowExists("Minerva: sign in")),
+                Assert.True(WaitFor(() => process.HasExited || WindowExists(process.Id, "Minerva: sign in")),
                     "no sign-in window appeared");
                 Assert.False(process.HasExited, "the program ended before showing the sign-in window");
             }
@@ -85,10 +85,10 @@ namespace Minerva.Tests.Core
             }
         }
 
-        static bool WindowExists(string title)
+        static bool WindowExists(int pid, string title)
         {
             var info = new ProcessStartInfo("xdotool") { RedirectStandardOutput = true };
-            foreach (string arg in new[] { "search", "--name", title })
+            foreach (string arg in new[] { "search", "--all", "--pid", pid.ToString(), "--name", title })
                 info.ArgumentList.Add(arg);
             using var xdotool = Process.Start(info);
             string output = xdotool.StandardOutput.ReadToEnd();

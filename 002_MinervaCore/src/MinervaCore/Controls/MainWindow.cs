@@ -8,10 +8,7 @@ using MinervaLib.UserSettings;
 using MinervaLib.Utils;
 using System;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-
-[assembly: InternalsVisibleTo("Minerva.Tests")]
 
 namespace MinervaCore.Controls
 {
