@@ -36,6 +36,8 @@ if [ ! -s "$certs/server.crt" ] || [ ! -s "$certs/ca.crl" ]; then
     "${san%,}" > "$certs/server.ext"
   openssl x509 -req -in "$certs/server.csr" -CA "$certs/ca.crt" -CAkey "$certs/ca.key" -CAcreateserial -days 825 \
     -extfile "$certs/server.ext" -out "$certs/server.crt" 2>/dev/null
+  # .NET caches downloaded CRLs by issuer name: drop those of an earlier CA of the same name.
+  rm -rf "$HOME/.dotnet/corefx/cryptography/crls"
 fi
 if ! cmp -s "$certs/ca.crt" /usr/local/share/ca-certificates/minerva-stubs-ca.crt; then
   cp "$certs/ca.crt" /usr/local/share/ca-certificates/minerva-stubs-ca.crt
