@@ -7,7 +7,7 @@ cd "$(dirname "${BASH_SOURCE[0]}")/.."
 root=$(pwd)
 hosts="melbetix.com hektor.webuntis.com elia.eus gaur.university.example smtp.gmail.com"
 
-packages="libgtk-3-0 xvfb xdotool fonts-dejavu-core openssl ca-certificates mono-runtime mono-mcs"
+packages="libgtk-3-0 libnotify4 xvfb xdotool fonts-dejavu-core openssl ca-certificates mono-runtime mono-mcs"
 missing=""
 for p in $packages; do
   dpkg-query -W -f='${Status}' "$p" 2>/dev/null | grep -q "install ok installed" || missing="$missing $p"
@@ -36,12 +36,12 @@ if [ ! -s "$certs/server.crt" ] || [ ! -s "$certs/ca.crl" ]; then
     "${san%,}" > "$certs/server.ext"
   openssl x509 -req -in "$certs/server.csr" -CA "$certs/ca.crt" -CAkey "$certs/ca.key" -CAcreateserial -days 825 \
     -extfile "$certs/server.ext" -out "$certs/server.crt" 2>/dev/null
-  # .NET caches downloaded CRLs by issuer name: drop those of an earlier CA of the same name.
-  rm -rf "$HOME/.dotnet/corefx/cryptography/crls"
 fi
 if ! cmp -s "$certs/ca.crt" /usr/local/share/ca-certificates/minerva-stubs-ca.crt; then
   cp "$certs/ca.crt" /usr/local/share/ca-certificates/minerva-stubs-ca.crt
   update-ca-certificates >/dev/null 2>&1
+  # .NET caches downloaded CRLs by issuer name: drop those of an earlier CA of the same name.
+  rm -rf "${HOME:-/root}/.dotnet/corefx/cryptography/crls"
 fi
 
 grep -qxF "127.0.0.1 $hosts" /etc/hosts || echo "127.0.0.1 $hosts" >> /etc/hosts

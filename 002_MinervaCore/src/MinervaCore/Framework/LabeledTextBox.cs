@@ -7,14 +7,24 @@ namespace MinervaCore.Framework
     /// <summary>
     /// Text box with a label on the left; Enter in the box raises OnEnterPressed.
     /// </summary>
-    public class LabeledTextBox : LabeledProperty
+    public class LabeledTextBox : LabeledTextControl<TextBox>
+    {
+        public LabeledTextBox(string? labelText) : base(labelText)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Text entry of type T with a label on the left; Enter in it raises OnEnterPressed.
+    /// </summary>
+    public class LabeledTextControl<T> : LabeledProperty where T : Control, new()
     {
         protected Label m_label;
-        protected TextBox m_textBox;
+        protected T m_textBox;
 
         public event Action? OnEnterPressed;
 
-        public TextBox TextBox
+        public T TextBox
         {
             get
             {
@@ -22,12 +32,12 @@ namespace MinervaCore.Framework
             }
         }
 
-        public LabeledTextBox(string? labelText)
+        public LabeledTextControl(string? labelText)
         {
             m_label = new Label() { Text = labelText, TextAlignment = TextAlignment.Right, VerticalAlignment = VerticalAlignment.Center };
             m_label.Style = Framework.Styles.Names.PropertyLabel.ToString();
             m_label.Size = new Size(DefaultLabelSize, -1);
-            m_textBox = new TextBox() { Style = Framework.Styles.Names.PropertyValue.ToString() };
+            m_textBox = new T() { Style = Framework.Styles.Names.PropertyValue.ToString() };
             m_textBox.Size = new Size(DefaultLabelSize, -1);
             m_textBox.KeyDown += OnKeyDown;
 
