@@ -61,7 +61,7 @@ fi
 
 run="$root/stubs/.run"
 mkdir -p "$run" "$root/stubs/.mail"
-flock /tmp/minerva-build.lock dotnet build "$root/stubs/Servers" -nologo -v q > "$run/build.log" 2>&1 || { cat "$run/build.log"; exit 1; }
+dotnet build "$root/stubs/Servers" -nologo -v q > "$run/build.log" 2>&1 || { cat "$run/build.log"; exit 1; }
 
 # Stop the previous instance: the one whose id the server wrote, and any stand-in still holding its ports.
 pids=$(cat "$run/servers.pid" 2>/dev/null || true)
