@@ -1,5 +1,6 @@
 // Stand-in for the elia.eus translator: CSRF-token page, sign-in, and a translation that returns the input text
-// tagged with the target language ("[eu] text"); no translation engine is rebuilt.
+// tagged with the target language ("[eu] text"); no translation engine is rebuilt. Like the real one, it only
+// translates pairs with Basque on one side and answers an error for any other.
 namespace Servers
 {
     static class Elia
@@ -43,6 +44,12 @@ namespace Servers
                     return;
                 }
                 var target = await c.Field("target_language");
+                if (target != "eu" && await c.Field("source_language") != "eu")
+                {
+                    c.Response.StatusCode = 400;
+                    await c.Response.WriteAsync("{\"error\":\"unsupported language pair\"}");
+                    return;
+                }
                 var html = string.Concat((await c.Field("input_text") ?? "").Split("\r\n").Select(l => $"<div>[{target}] {l}</div>"));
                 await c.Response.WriteAsJsonAsync(new { translated_text = html });
             });

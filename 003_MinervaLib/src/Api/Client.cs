@@ -406,7 +406,7 @@ namespace Api
 				var postParameters = new Dictionary<string, string>
 				{
 					{ QueryParameterYear, year.ToString() },
-					{ QueryParameterFileName, filename },
+					{ QueryParameterFileName, CrossPlatform.GetFileName(filename) },
 					{ QueryParameterDataKey, dataKey }
 				};
 				var request = MinervaLib.Utils.Http.CreateUploadFileRequest(filename, postParameters);

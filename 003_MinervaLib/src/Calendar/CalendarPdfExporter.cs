@@ -79,8 +79,8 @@ namespace MinervaLib.Calendar
 
         /// <summary>
         /// Counts one for the event itself plus one for each later slot boundary before its end
-        /// where another event starts or ends. Every day in the list is searched, not only this
-        /// date's.
+        /// where another event starts or ends. Every weekday in the list is searched, not only this
+        /// date's; weekend days have no column, so no row is written for their boundaries.
         /// </summary>
         private static int NumSlotsWithEvents(List<Gaur.AgendaDay> agendaDays, DateTime date, Gaur.AgendaEvent currentEvent, int slotDurationInMinutes)
         {
@@ -102,6 +102,8 @@ namespace MinervaLib.Calendar
                 {
                     if (found)
                         break;
+                    if (day.Date.DayOfWeek == DayOfWeek.Saturday || day.Date.DayOfWeek == DayOfWeek.Sunday)
+                        continue;
 
                     foreach (var evt in day.Events)
                     {

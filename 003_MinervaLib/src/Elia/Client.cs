@@ -140,7 +140,7 @@ namespace MinervaLib.Elia
                 }
 
                 // El traductor no mantiene los retornos de carro si encuentra sólo \n. Necesita \r\n.
-                inputString = Regex.Replace(inputString, @"([^\r])\n", "$1\r\n");
+                inputString = Regex.Replace(inputString, @"(?<!\r)\n", "\r\n");
 
                 // El traductor sólo acepta 400 caracteres por transacción y
                 // suele cortar por la mitad (literalmente) las frases, por lo
@@ -170,7 +170,11 @@ namespace MinervaLib.Elia
                     HttpRequestMessage request = MinervaLib.Utils.Http.CreatePostRequest("https://elia.eus/ajax/translate_string", bodyParams, m_cookies, null, additionalHeaders);
                     var response = await m_client.SendAsync(request);
                     string responseString = await MinervaLib.Utils.Http.SafeReadAsync(response);
-                    translation += JsonParser.ParseQueryResponse(responseString);
+                    string? chunkTranslation = JsonParser.ParseQueryResponse(responseString);
+                    // A chunk that was not translated fails the whole text rather than leaving a gap.
+                    if (chunkTranslation == null)
+                        return null;
+                    translation += chunkTranslation;
                     ++numChunksProcessed;
                     onProgressChange?.Invoke((double)numChunksProcessed / (double)textChunks.Count);
                 }

@@ -132,7 +132,7 @@ namespace MinervaLib.Export
             ReportPdfExporter.AddHeader(pdf, 3, "Criterios de evaluación");
             ReportPdfExporter.AddTextField(pdf, "Descripción, justificación y mejoras previstas", subjectReport.Data["textarea-2-1-3"]);
 
-            ReportPdfExporter.AddHeader(pdf, 3, "Programa / Orden de temas / Contenidos");
+            ReportPdfExporter.AddHeader(pdf, 3, "Otros");
             ReportPdfExporter.AddTextField(pdf, "Descripción, justificación y mejoras previstas", subjectReport.Data["textarea-2-1-4"]);
 
             ReportPdfExporter.AddHeader(pdf, 2, "Cambios sustanciales que afectan a la estructura de la titulación");

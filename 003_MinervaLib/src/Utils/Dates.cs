@@ -198,7 +198,7 @@ public class Dates
 			
 			case "february":
 			case "febrero":
-			case "otasila":
+			case "otsaila":
 			case "feb": return 2;
 			
 			case "march":

@@ -70,8 +70,8 @@ namespace MinervaLib.Utils
 
             MinervaLib.Common.Folders.CreateFolderIfDoesntExist(m_destinationFolder);
             // Backslashes become slashes before GetFileName, so only the last path segment of the
-            // header's name is kept on any platform.
-            string fileName = System.IO.Path.GetFileName(response.Content.Headers?.ContentDisposition?.FileName?.Replace('\\', '/'));
+            // header's name is kept on any platform; without that name the URL's file name is used.
+            string fileName = System.IO.Path.GetFileName(response.Content.Headers?.ContentDisposition?.FileName?.Replace('\\', '/') ?? response.RequestMessage?.RequestUri?.LocalPath);
             string outputFilename;
             // If the folder is empty or still missing, the file is written relative to the current
             // directory.

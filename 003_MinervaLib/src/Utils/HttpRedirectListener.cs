@@ -118,6 +118,8 @@ namespace MinervaLib.Utils
                     response.ContentLength64 = buffer.Length;
                     response.OutputStream.Write(buffer, 0, buffer.Length);
                 }
+                // Ends the response, so the browser sees it complete and the connection is released.
+                response.Close();
             }
             catch (Exception ex)
             {

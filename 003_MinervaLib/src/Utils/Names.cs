@@ -212,7 +212,7 @@ namespace MinervaLib.Utils
         /// </summary>
         public static string LettersOnly(string input)
         {
-            return string.IsNullOrEmpty(input) ? input : Regex.Replace(input, "[^a-zA-Záéíóú0-9]", "").ToLower();
+            return string.IsNullOrEmpty(input) ? input : Regex.Replace(input, "[^a-zA-ZáéíóúÁÉÍÓÚ0-9]", "").ToLower();
         }
 
         public static bool ValidateNameForSearch(string name)
@@ -353,9 +353,9 @@ namespace MinervaLib.Utils
             // Both names need at least two parts, and only the shared leading parts are compared,
             // so extra trailing surnames are ignored.
             var delimiters = new char[] { ',', ' ', '.', '-', '*' };
-            // ToAscii returns null for blank input, and the Split below then throws.
-            name1 = ToAscii(name1);
-            name2 = ToAscii(name2);
+            // ToAscii returns null for blank input, which then has no parts.
+            name1 = ToAscii(name1) ?? "";
+            name2 = ToAscii(name2) ?? "";
             string[] nameParts1 = name1.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
             string[] nameParts2 = name2.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 

@@ -72,8 +72,9 @@ namespace MinervaLib.Utils
                 string[] wordPieces = numberAsString.Split(',');
                 if (wordPieces.Length == 2)
                 {
-                    int integerPart, decimalPart;
-                    if (int.TryParse(wordPieces[0], out integerPart) && int.TryParse(wordPieces[1], out decimalPart))
+                    int integerPart;
+                    double decimalPart;
+                    if (int.TryParse(wordPieces[0], out integerPart) && double.TryParse(wordPieces[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out decimalPart))
                     {
                         // The decimal digits are scaled by their own count, so "11,05" gives 11 +
                         // 5/100 = 11.05.
@@ -82,7 +83,7 @@ namespace MinervaLib.Utils
                         // 0.
                         return wordPieces[0].TrimStart().StartsWith("-") ? integerPart - fractionPart : integerPart + fractionPart;
                     }
-                    if (wordPieces[0] == "" && int.TryParse(wordPieces[1], out decimalPart))
+                    if (wordPieces[0] == "" && double.TryParse(wordPieces[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out decimalPart))
                     {
                         return (1.0 / Math.Pow(10, wordPieces[1].Length) * (double)decimalPart);
                     }

@@ -38,8 +38,7 @@ namespace MinervaLib.Utils
         public static int NumSpacesFromBeginning(string line)
         {
             int numSpaces = 0;
-            // The last character is never counted, so "   " gives 2.
-            for (int i = 0; i < line.Length-1 && line[i] == ' '; i++)
+            for (int i = 0; i < line.Length && line[i] == ' '; i++)
                 numSpaces++;
             return numSpaces;
         }
@@ -123,9 +122,8 @@ namespace MinervaLib.Utils
                 if (val != null)
                     valuesString += val.ToString() + delimiter;
             }
-            // Throws if every value is null, because the string is then shorter than the
-            // delimiter.
-            return valuesString?.Substring(0, valuesString.Length - delimiter.Length);
+            // Every value null leaves the string empty, with no delimiter to remove.
+            return valuesString == "" ? valuesString : valuesString.Substring(0, valuesString.Length - delimiter.Length);
         }
 
         public static string ListAsString(List<string> values, string delimiter = ",")

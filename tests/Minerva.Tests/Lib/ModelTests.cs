@@ -213,4 +213,17 @@ public class ModelTests
 		Assert.Equal(new[] { "Examen parcial (5-6)", "Proyecto (10)" }, chronogram.Sections[0].Events.Select(e => $"{e.Name} ({e.Weeks})"));
 		Assert.Empty(chronogram.Sections[1].Events);
 	}
+
+	[Fact]
+	public void CommaNumberKeepsAFractionLongerThanAnInt()
+	{
+		Assert.Equal(3.14159265358979, Numbers.ParseRealNumberWithComma("3,14159265358979"), 12);
+	}
+
+	[Fact]
+	public void AuthorNamesMatchByTheirLeadingPartsAndABlankNameMatchesNone()
+	{
+		Assert.True(Names.MatchAuthorNames("Pepa Serrano-Campos", "Pepa Serrano"));
+		Assert.False(Names.MatchAuthorNames("", "Pepa Serrano"));
+	}
 }

@@ -139,6 +139,9 @@ public class NetworkTests
 		Assert.Equal(System.IO.Path.Combine(folder, "Minerva-1.4.2-linux.txt"), saved);
 		Assert.Equal(new FileInfo(saved).Length, downloaded);
 		Assert.True(downloaded > 0);
+		// With no Content-Disposition, the file takes the URL's name.
+		using var logo = new HttpClientDownloadWithProgress(MinervaLib.Export.ReportPdfExporter.VeldevikAlletoLogoUrl, folder);
+		Assert.Equal(System.IO.Path.Combine(folder, "veldevik-alleto-logo.png"), await logo.Download());
 	}
 
 	[Fact]
@@ -213,6 +216,10 @@ public class NetworkTests
 		Assert.Equal(new List<double> { 0, 0.5, 1 }, progress);
 		Assert.Equal(2, translation.Split("[eu] ").Length - 1);
 		Assert.Equal(60, translation.Split("frase de prueba").Length - 1);
+		// Each line break, a blank line's too, reaches the translator as one it keeps.
+		Assert.Equal("[eu] Uno.\n[eu] \n[eu] Dos.\n", await new MinervaLib.Elia.Client().TranslateString("Uno.\n\nDos.", Language.Castellano, Language.Euskera));
+		// A chunk the translator refuses fails the translation.
+		Assert.Null(await new MinervaLib.Elia.Client().TranslateString("Hello.", Language.English, Language.Castellano));
 	}
 
 	[Fact]
@@ -271,7 +278,9 @@ public class NetworkTests
 	{
 		var listener = new HttpRedirectListener("Done", "Failed");
 		Assert.True(listener.Start());
-		using var http = new HttpClient();
+		using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		// The favicon's answer ends, so the redirect can follow on the same connection.
+		Assert.Equal(HttpStatusCode.NotFound, (await http.GetAsync($"http://localhost:{listener.Port}/favicon.ico")).StatusCode);
 		var answer = await http.PostAsync($"http://localhost:{listener.Port}/callback?code=abc", new StringContent("token=xyz"));
 		await listener.WaitForResponse(5);
 		Assert.True(listener.IsResponded);

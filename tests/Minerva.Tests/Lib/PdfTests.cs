@@ -46,6 +46,9 @@ public class PdfTests
 		}
 	}
 
+	private static IEnumerable<string> OutlineTitles(PdfSharp.Pdf.PdfOutlineCollection outlines) =>
+		outlines.SelectMany(outline => OutlineTitles(outline.Outlines).Prepend(outline.Title));
+
 	private static int PageCount(string pdf) =>
 		PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount;
 
@@ -98,6 +101,9 @@ public class PdfTests
 
 		Assert.True(ReportPdfExporter.Export(report, pdf));
 		Assert.True(PageCount(pdf) >= 1);
+		var titles = OutlineTitles(PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Outlines).ToList();
+		Assert.Single(titles, title => title.EndsWith(" Programa / Orden de temas / Contenidos"));
+		Assert.Contains(titles, title => title.EndsWith(" Otros"));
 		Assert.False(ReportPdfExporter.Export(new CourseReport("lecturer@university.example", 2, "D1", 2025), TempPath(".pdf")));
 	}
 
