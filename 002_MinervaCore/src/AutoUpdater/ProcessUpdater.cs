@@ -17,7 +17,7 @@ namespace AutoUpdater
         public static void Run(string programUpdateId, string platform)
         {
             string processName = Process.GetCurrentProcess()?.ProcessName;
-            Process proc = new Process();
+            using Process proc = new Process();
             // Any platform other than Unix runs the executable directly. On Unix the same
             // executable is passed to mono.
             if (Environment.OSVersion.Platform != PlatformID.Unix)
@@ -50,7 +50,7 @@ namespace AutoUpdater
                 startInfo.ArgumentList.Add(fileName);
                 startInfo.ArgumentList.Add(processName ?? string.Empty);
                 startInfo.ArgumentList.Add(programUpdateId ?? string.Empty);
-                Process.Start(startInfo);
+                Process.Start(startInfo)?.Dispose();
             }
         }
     }

@@ -100,8 +100,7 @@ namespace MinervaCore.Controls.Coordination
                 }
 
                 MainWindow.GetInstance().SetStatus("Downloading subject's guide from GAUR");
-                // Every path after this point must call SetWorking(false); an exception from the
-                // query skips it and leaves the window in its working state.
+                // Every path after this point must call SetWorking(false), the failed query's too.
                 MainWindow.GetInstance().SetWorking(true);
 
                 // Awaited on the calling context, so the editor update and control switch below
@@ -123,7 +122,8 @@ namespace MinervaCore.Controls.Coordination
             }
             catch
             {
-                //Not sure which error will be shown when cancelling login.
+                MainWindow.GetInstance().SetStatus("Error downloading the subject's guide");
+                MainWindow.GetInstance().SetWorking(false);
             }
         }
 
