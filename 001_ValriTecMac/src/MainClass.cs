@@ -36,7 +36,7 @@ namespace ValriTec.Mac
             {
                 // Any startup failure, including one from the platform or main form, is reported
                 // here rather than ending the process silently.
-                Eto.Forms.MessageBox.Show(ex.ToString(), "Error", Eto.Forms.MessageBoxType.Information);
+                Eto.Forms.MessageBox.Show(ex.ToString(), "Error", Eto.Forms.MessageBoxType.Error);
             }
         }
     }
