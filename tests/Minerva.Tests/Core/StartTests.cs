@@ -15,7 +15,7 @@ namespace Minerva.Tests.Core
         {
             var framework = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory));
             string root = framework.Parent.Parent.Parent.Parent.Parent.FullName;
-            return Path.Combine(root, "001_ValriTecMac", "bin", framework.Parent.Name, framework.Name, "ValriTecMac");
+            return Path.Combine(root, "ValriTecMac", "bin", framework.Parent.Name, framework.Name, "ValriTecMac");
         }
 
         static bool WaitFor(Func<bool> condition)
