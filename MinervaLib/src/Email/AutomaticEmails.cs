@@ -54,7 +54,7 @@ namespace MinervaLib.Email
             {
                 return;
             }
-            var smptSender = new SmptSender(
+            var smtpSender = new SmtpSender(
                 SmtpServerAddress,
                 SmtpServerPort,
                 SmtpServerUsername,
@@ -69,7 +69,7 @@ namespace MinervaLib.Email
                 emailHeader,
                 emailBody
             );
-            smptSender.SendMessage(email);
+            smtpSender.SendMessage(email);
         }
 
         public static void SendNotification(List<string> toEmails, string emailBody, string emailHeader)
@@ -80,7 +80,7 @@ namespace MinervaLib.Email
             {
                 return;
             }
-            var smptSender = new SmptSender(
+            var smtpSender = new SmtpSender(
                 SmtpServerAddress,
                 SmtpServerPort,
                 SmtpServerUsername,
@@ -97,7 +97,7 @@ namespace MinervaLib.Email
             );
             // The result of SendMessage is not checked here. Failures only show up in the sender's
             // console output.
-            smptSender.SendMessage(email);
+            smtpSender.SendMessage(email);
         }
 
         public static void SendCoordinatorChangedNotification(string changesBy, string changes)

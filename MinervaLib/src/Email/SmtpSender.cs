@@ -8,20 +8,20 @@ namespace MinervaLib.Email
     /// <summary>
     /// Holds SMTP settings and sends each message over its own short-lived connection.
     /// </summary>
-    public class SmptSender
+    public class SmtpSender
     {
-        public string SmptServerAddress { get; private set; }
-        public int SmptServerPort { get; private set; }
-        public string SmptServerUsername { get; private set; }
-        public string SmptServerPassword { get; private set; }
+        public string SmtpServerAddress { get; private set; }
+        public int SmtpServerPort { get; private set; }
+        public string SmtpServerUsername { get; private set; }
+        public string SmtpServerPassword { get; private set; }
         public SecureSocketOptions SecurityOptions { get; private set; }
         public bool Initialized { get; private set; }
-        public SmptSender(string smptServerAddress, int smptServerPort, string smptServerUsername, string smptServerPassword, SecureSocketOptions securityOptions)
+        public SmtpSender(string smtpServerAddress, int smtpServerPort, string smtpServerUsername, string smtpServerPassword, SecureSocketOptions securityOptions)
         {
-            SmptServerAddress = smptServerAddress;
-            SmptServerPort = smptServerPort;
-            SmptServerUsername = smptServerUsername;
-            SmptServerPassword = smptServerPassword;
+            SmtpServerAddress = smtpServerAddress;
+            SmtpServerPort = smtpServerPort;
+            SmtpServerUsername = smtpServerUsername;
+            SmtpServerPassword = smtpServerPassword;
             SecurityOptions = securityOptions;
             Initialized = true;
         }
@@ -41,8 +41,8 @@ namespace MinervaLib.Email
             {
                 using (var client = new SmtpClient())
                 {
-                    client.Connect(SmptServerAddress, SmptServerPort, SecurityOptions);
-                    client.Authenticate(SmptServerUsername, SmptServerPassword);
+                    client.Connect(SmtpServerAddress, SmtpServerPort, SecurityOptions);
+                    client.Authenticate(SmtpServerUsername, SmtpServerPassword);
                     client.Send(email.AsMimeMessage());
                     // Passing true ends the session with QUIT before the client is disposed.
                     client.Disconnect(true);
@@ -52,7 +52,7 @@ namespace MinervaLib.Email
             catch (Exception e)
             {
                 // The error is written to the console only and is not rethrown.
-                Console.WriteLine("ERROR in SmptSender.SendMessage(): " + e);
+                Console.WriteLine("ERROR in SmtpSender.SendMessage(): " + e);
                 return false;
             }
         }
