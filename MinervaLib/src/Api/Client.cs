@@ -454,7 +454,7 @@ namespace Api
 
 		private const string ApiValidatePassword = "https://melbetix.com/gaur-tools/api/validate-password.php";
 		private const string ApiAddUser = "https://melbetix.com/gaur-tools/api/add-user.php";
-		private const string ApiDeleteUser = "https://melbetix.com/gaur-tools/api/reset-password.php";
+		private const string ApiResetPassword = "https://melbetix.com/gaur-tools/api/reset-password.php";
 
 		/// <summary>
 		/// Attempt to validate that the user is registered and has the right to access the system.
@@ -525,7 +525,7 @@ namespace Api
 			try
 			{
 				var request = MinervaLib.Utils.Http.CreatePostRequest(
-					ApiDeleteUser,
+					ApiResetPassword,
 					new Dictionary<string, string>
 					{{ QueryParameterUser, userId }},
 					m_cookies,

@@ -28,7 +28,6 @@ namespace MinervaLib.Certificates
         /// </summary>
         private string? FriendlyName(X509Certificate2 certificate)
         {
-            string name = certificate.FriendlyName;
             string subject = certificate.Subject;
             Match match = Regex.Match(subject, @"(\d{8}[a-zA-Z])");
 
@@ -36,11 +35,11 @@ namespace MinervaLib.Certificates
             {
                 // The trailing comma is required, so a CN that comes last in the subject is not
                 // matched and the eight-digit match is used instead.
-                Match match2 = Regex.Match(subject, @"CN=([^,]+),");
+                Match commonNameMatch = Regex.Match(subject, @"CN=([^,]+),");
 
-                if (match2.Success)
+                if (commonNameMatch.Success)
                 {
-                    return match2.Groups[1].Value?.Trim(' ');
+                    return commonNameMatch.Groups[1].Value?.Trim(' ');
                 }
                 else
                 {
@@ -58,7 +57,7 @@ namespace MinervaLib.Certificates
         /// earlier ones, and any store error gives an empty or partial result instead of an
         /// exception.
         /// </summary>
-        private Dictionary<string, X509Certificate2> CerticatesInStore(StoreName storeName, StoreLocation storeLocation)
+        private Dictionary<string, X509Certificate2> CertificatesInStore(StoreName storeName, StoreLocation storeLocation)
         {
             Dictionary<string, X509Certificate2> certificates = new();
             try
@@ -91,8 +90,8 @@ namespace MinervaLib.Certificates
         {
             LastError = null;
 
-            Dictionary<string, X509Certificate2> certificates = CerticatesInStore(StoreName.My, StoreLocation.CurrentUser);
-            Dictionary<string, X509Certificate2> cardCertificates = CerticatesInStore(StoreName.AddressBook, StoreLocation.CurrentUser);
+            Dictionary<string, X509Certificate2> certificates = CertificatesInStore(StoreName.My, StoreLocation.CurrentUser);
+            Dictionary<string, X509Certificate2> cardCertificates = CertificatesInStore(StoreName.AddressBook, StoreLocation.CurrentUser);
 
             // AddressBook entries overwrite My entries that have the same friendly name.
             foreach(string key in cardCertificates.Keys)
@@ -163,7 +162,6 @@ namespace MinervaLib.Certificates
                 // The chain holds only the signing certificate, with no intermediates.
                 IX509Certificate[] chain = new IX509Certificate[] { new X509CertificateBC(bouncyCertificate) };
 
-                var rsa = cert.GetRSAPrivateKey();
                 X509Certificate2Signature signature = new X509Certificate2Signature(cert, "SHA384");
 
                 // Zero means no size estimate for the signature placeholder. The three nulls pass
@@ -172,9 +170,8 @@ namespace MinervaLib.Certificates
 
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
                 LastError = "Unhandled error signing Pdf file";
                 return false;
             }
@@ -216,7 +213,6 @@ namespace MinervaLib.Certificates
                     if (certificate.HasPrivateKey)
                     {
                         cert = certificate;
-                        string friendlyName = certificate.FriendlyName;
                     }
                 }
 
@@ -232,16 +228,14 @@ namespace MinervaLib.Certificates
 
                 IX509Certificate[] chain = new IX509Certificate[] { new X509CertificateBC(bouncyCertificate) };
 
-                var rsa = cert.GetRSAPrivateKey();
                 X509Certificate2Signature signature = new X509Certificate2Signature(cert, "SHA256");
 
                 signer.SignDetached(signature, chain, null, null, null, 0, iText.Signatures.PdfSigner.CryptoStandard.CMS);
 
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
                 LastError = "Unhandled error signing Pdf file";
                 return false;
             }
