@@ -25,16 +25,16 @@ namespace MinervaLib.WebUntis
 			{
 				// Failed parses leave zero, which makes the DateTime constructor throw; the catch
 				// then leaves the properties at their defaults and ElementIds empty.
-				int year, month, day, hour1, hour2, minute1, minute2;
+				int year, month, day, startHour, endHour, startMinute, endMinute;
 				int.TryParse(date.Substring(0, 4), out year);
 				int.TryParse(date.Substring(4, 2), out month);
 				int.TryParse(date.Substring(6, 2), out day);
-				int.TryParse(startTime.Substring(0, startTime.Length == 4 ? 2 : 1), out hour1);
-				int.TryParse(startTime.Substring((startTime.Length == 4 ? 2 : 1), 2), out minute1);
-				int.TryParse(endTime.Substring(0, endTime.Length == 4 ? 2 : 1), out hour2);
-				int.TryParse(endTime.Substring((endTime.Length == 4 ? 2 : 1), 2), out minute2);
-				StartTime = new DateTime(year, month, day, hour1, minute1, 0);
-				EndTime = new DateTime(year, month, day, hour2, minute2, 0);
+				int.TryParse(startTime.Substring(0, startTime.Length == 4 ? 2 : 1), out startHour);
+				int.TryParse(startTime.Substring((startTime.Length == 4 ? 2 : 1), 2), out startMinute);
+				int.TryParse(endTime.Substring(0, endTime.Length == 4 ? 2 : 1), out endHour);
+				int.TryParse(endTime.Substring((endTime.Length == 4 ? 2 : 1), 2), out endMinute);
+				StartTime = new DateTime(year, month, day, startHour, startMinute, 0);
+				EndTime = new DateTime(year, month, day, endHour, endMinute, 0);
 				LessonText = lessonText;
 			}
 			catch (Exception e)

@@ -20,11 +20,11 @@ namespace MinervaLib.WebUntis
 		private HttpClient m_client;
 		private bool m_bConnected = false;
 
-		private int m_departmmentId, m_roleId, m_userGroupId, m_userId;
+		private int m_departmentId, m_roleId, m_userGroupId, m_userId;
 
 
 		private string RequestUriWeekTimetable(DateTime startTime)
-			=> $"https://hektor.webuntis.com/WebUntis/api/public/timetable/weekly/data?elementType={m_roleId}&elementId={m_userId}&date={startTime.Year}-{startTime.Month}-{startTime.Day}&formatId=53&filter.departmentId={m_departmmentId}";
+			=> $"https://hektor.webuntis.com/WebUntis/api/public/timetable/weekly/data?elementType={m_roleId}&elementId={m_userId}&date={startTime.Year}-{startTime.Month}-{startTime.Day}&formatId=53&filter.departmentId={m_departmentId}";
 
 		public string ErrorMessage { get; private set; } = null;
 
@@ -89,7 +89,7 @@ namespace MinervaLib.WebUntis
 			// an integer, the client stays unconnected.
 			string pattern = "\"departmentId\":(\\d+),\"roleId\":(\\d+),\"userGroupId\":(\\d+),\"personId\":(\\d+)" ;
 			Match match = Regex.Match(html, pattern);
-			m_bConnected = match.Success ? (int.TryParse(match.Groups[1].Value, out m_departmmentId)
+			m_bConnected = match.Success ? (int.TryParse(match.Groups[1].Value, out m_departmentId)
 				&& int.TryParse(match.Groups[2].Value, out m_roleId)
 					&& int.TryParse(match.Groups[3].Value, out m_userGroupId)
 					&& int.TryParse (match.Groups[4].Value, out m_userId) ): false;
