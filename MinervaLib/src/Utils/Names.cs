@@ -277,12 +277,12 @@ namespace MinervaLib.Utils
                 return null;
             // The flag is true when case should be kept as it is, that is, for mixed-case input
             // with no ignored delimiters; otherwise every word is capitalised.
-            bool normalize = (delimitersIgnored == null) && (!IsAllUpperCase(name)) && (!IsAllLowerCase(name));
+            bool keepCase = (delimitersIgnored == null) && (!IsAllUpperCase(name)) && (!IsAllLowerCase(name));
             string s = null;
             bool firstLetterInWord = true;
             foreach (char c in name)
             {
-                if (normalize)
+                if (keepCase)
                     s += c.ToString();
                 else if (firstLetterInWord)
                     s += Char.ToUpper(c);
@@ -314,8 +314,6 @@ namespace MinervaLib.Utils
             if (name == null || name == "")
                 return name;
             string s = null;
-            if (name == null || name == "")
-                return name;
             name = name?.Trim(' ');
 
             name = System.Text.RegularExpressions.Regex.Replace(name, @"&#x[\w]{1,3};", "");
@@ -323,10 +321,10 @@ namespace MinervaLib.Utils
                 name = name.Replace("  " , " ");
 
             bool firstLetterInWord = true;
-            bool normalize = (!IsAllUpperCase(name)) && (!IsAllLowerCase(name));
+            bool keepCase = (!IsAllUpperCase(name)) && (!IsAllLowerCase(name));
             foreach (char c in name)
             {
-                if (normalize)
+                if (keepCase)
                     s += c.ToString();
                 else if (firstLetterInWord)
                     s += Char.ToUpper(c);
