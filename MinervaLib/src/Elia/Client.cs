@@ -176,7 +176,7 @@ namespace MinervaLib.Elia
                         return null;
                     translation += chunkTranslation;
                     ++numChunksProcessed;
-                    onProgressChange?.Invoke((double)numChunksProcessed / (double)textChunks.Count);
+                    onProgressChange?.Invoke((double)numChunksProcessed / textChunks.Count);
                 }
                 return translation;
             }

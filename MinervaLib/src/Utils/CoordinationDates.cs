@@ -7,13 +7,13 @@ public class CoordinationDates
 	/// <summary> Reports can be created during the current academic year </summary>
 	public static bool CanEditSubjectReport(int reportCourseYear, DateTime when)
 	{
-		var currentCoursYear = Dates.CourseYear(when);
+		var currentCourseYear = Dates.CourseYear(when);
 
-		if (reportCourseYear == currentCoursYear)
+		if (reportCourseYear == currentCourseYear)
 			return true;
 		
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 11, 30))
+		if (reportCourseYear + 1 == currentCourseYear && when.Date <= new DateTime(reportCourseYear + 1, 11, 30))
 			return true;
 
 		return false;
@@ -22,13 +22,13 @@ public class CoordinationDates
 	/// <summary> Syllabi can be edited up to 14th December of this year in the following academic year </summary>
 	public static bool CanEditCourseReport(int reportCourseYear, DateTime when)
 	{
-		var currentCoursYear = Dates.CourseYear(when);
+		var currentCourseYear = Dates.CourseYear(when);
 
-		if (reportCourseYear == currentCoursYear)
+		if (reportCourseYear == currentCourseYear)
 			return true;
 
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 14))
+		if (reportCourseYear + 1 == currentCourseYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 14))
 			return true;
 
 		return false;
@@ -36,13 +36,13 @@ public class CoordinationDates
 
 	public static bool CanEditDegreeReport(int reportCourseYear, DateTime when)
 	{
-		var currentCoursYear = Dates.CourseYear(when);
+		var currentCourseYear = Dates.CourseYear(when);
 
-		if (reportCourseYear == currentCoursYear)
+		if (reportCourseYear == currentCourseYear)
 			return true;
 
 		// Extra time if not done at end of course
-		if (reportCourseYear + 1 == currentCoursYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 21))
+		if (reportCourseYear + 1 == currentCourseYear && when.Date <= new DateTime(reportCourseYear + 1, 12, 21))
 			return true;
 
 		return false;
@@ -143,9 +143,9 @@ public class CoordinationDates
 	
 	public static Status CheckSubjectGradesReportsStatus(List<GradesRecord> gradesRecords, string degreeGroupId, Subject subject, int month)
 	{
-		var gradeRecords = gradesRecords.FindAll((record) => { return Names.AllWordsOrInitials(record.Id.Subject, subject.NameCas) || Names.AllWordsOrInitials(record.Id.Subject, subject.NameEus); });
+		var subjectGradesRecords = gradesRecords.FindAll((record) => { return Names.AllWordsOrInitials(record.Id.Subject, subject.NameCas) || Names.AllWordsOrInitials(record.Id.Subject, subject.NameEus); });
 
-		foreach (var record in gradeRecords)
+		foreach (var record in subjectGradesRecords)
 		{
 			if (CoordinationData.Instance.DegreeIdByName.ContainsKey(record.Id.Degree))
 			{

@@ -78,11 +78,11 @@ public class CrossPlatform
 		if (string.IsNullOrEmpty(filepath))
 			return filepath;
 		
-		var fileLastSeparatorPosition = filepath.LastIndexOf('\\');
-		var fileUnixLastSeparatorPosition = Math.Max(filepath.LastIndexOf('/'), fileLastSeparatorPosition);
-		if (fileUnixLastSeparatorPosition < 0)
+		var lastBackslashPosition = filepath.LastIndexOf('\\');
+		var lastSeparatorPosition = Math.Max(filepath.LastIndexOf('/'), lastBackslashPosition);
+		if (lastSeparatorPosition < 0)
 			return filepath;
-		return filepath.Substring(fileUnixLastSeparatorPosition + 1);
+		return filepath.Substring(lastSeparatorPosition + 1);
 	}
 
 	public static bool ContainsPathToFile(string filename)

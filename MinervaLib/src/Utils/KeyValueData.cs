@@ -23,8 +23,7 @@ namespace MinervaLib.Utils
         /// </summary>
         public static string ToXml(Dictionary<string, string> data)
         {
-            string xml = null;
-            xml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
+            string xml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
             xml += "<Data>";
             foreach (string dataKey in data.Keys)
             {

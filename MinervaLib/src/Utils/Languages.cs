@@ -20,14 +20,14 @@ namespace MinervaLib.Utils
             while (idx < groupCode.Length && char.IsDigit(groupCode[idx]))
                 idx++;
 
-            int grupoNumber;
-            if (int.TryParse(groupCode.Substring(0, idx), out grupoNumber))
+            int groupNumber;
+            if (int.TryParse(groupCode.Substring(0, idx), out groupNumber))
             {
                 // 0–30 maps to Castellano, 31–60 to Euskera, and anything higher to English; a
                 // code with no leading digits falls back to Castellano.
-                if (grupoNumber < 31)
+                if (groupNumber < 31)
                     return CastellanoSp;
-                if (grupoNumber < 61)
+                if (groupNumber < 61)
                     return EuskaraSp;
                 return EnglishSp;
             }

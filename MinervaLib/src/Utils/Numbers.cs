@@ -57,7 +57,7 @@ namespace MinervaLib.Utils
         public static string ToString(int number, int minNumDigits = 0)
         {
             if (minNumDigits <= 0)
-                return number.ToString(CultureInfo.InvariantCulture); ;            
+                return number.ToString(CultureInfo.InvariantCulture);
             // Pads with zeros, so 7 with 3 digits gives "007".
             return number.ToString("D" + minNumDigits.ToString(), CultureInfo.InvariantCulture);
         }
@@ -78,14 +78,14 @@ namespace MinervaLib.Utils
                     {
                         // The decimal digits are scaled by their own count, so "11,05" gives 11 +
                         // 5/100 = 11.05.
-                        double fractionPart = 1.0 / Math.Pow(10, wordPieces[1].Length) * (double) decimalPart;
+                        double fractionPart = 1.0 / Math.Pow(10, wordPieces[1].Length) * decimalPart;
                         // The sign comes from the text, because "-0,5" parses its integer part as
                         // 0.
                         return wordPieces[0].TrimStart().StartsWith("-") ? integerPart - fractionPart : integerPart + fractionPart;
                     }
                     if (wordPieces[0] == "" && double.TryParse(wordPieces[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out decimalPart))
                     {
-                        return (1.0 / Math.Pow(10, wordPieces[1].Length) * (double)decimalPart);
+                        return (1.0 / Math.Pow(10, wordPieces[1].Length) * decimalPart);
                     }
                 }
             }
