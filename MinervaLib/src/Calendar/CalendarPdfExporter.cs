@@ -89,12 +89,10 @@ namespace MinervaLib.Calendar
             // Searching starts one slot after the event begins.
             hour.AddMinutes(slotDurationInMinutes);
 
-            Gaur.AgendaHourMinutes startPlusOneMinute = currentEvent.EndHour;
-
 
             #pragma warning disable CS8602, CS8604 // Possible dereference of a null reference.
 
-            while (hour.IsBefore(startPlusOneMinute))
+            while (hour.IsBefore(currentEvent.EndHour))
             {
                 bool found = false;
 
@@ -200,14 +198,13 @@ namespace MinervaLib.Calendar
                         bool someoneStartsHere = false;
                         bool someoneEndsHere = false;
 
-                        List<string> type = new List<string>();
-                        List<string> duration = new List<string>();
+                        List<string> descriptions = new List<string>();
+                        List<string> timeRanges = new List<string>();
                         List<int> colSpan = new List<int>();
                         List<Color> cellColor = new List<Color>() { };
 
                         int currentHour = (int)Math.Floor((i / 60.0));
                         int currentMinute = i % 60;
-                        int endMinute = (timeUnitInMinutes + timeUnitInMinutes) % 60;
 
                         for(int j = 0; j < 5; j++)
                         {
@@ -217,17 +214,15 @@ namespace MinervaLib.Calendar
                                 int numSlots = NumSlotsWithEvents(eventDays, date + TimeSpan.FromDays(j), evt, timeUnitInMinutes);
 
                                 colSpan.Add(numSlots);
-                                type.Add(evt.Description);
-                                duration.Add(evt.StartHour.ToString() + " - " + evt.EndHour.ToString());
+                                descriptions.Add(evt.Description);
+                                timeRanges.Add(evt.StartHour.ToString() + " - " + evt.EndHour.ToString());
                                 if (evt.Description.ToLower().Contains("tutor"))
                                 {
-                                    cellColor.Add(Color.FromArgb(ThemeColor2.A, ThemeColor2.R,
-                                                     ThemeColor2.G, ThemeColor2.B));
+                                    cellColor.Add(ThemeColor2);
                                 }
                                 else
                                 {
-                                    cellColor.Add(Color.FromArgb(ThemeColor3.A, ThemeColor3.R,
-                                                     ThemeColor3.G, ThemeColor3.B));
+                                    cellColor.Add(ThemeColor3);
                                 }
                                 someoneStartsHere = true;
                             }
@@ -242,8 +237,8 @@ namespace MinervaLib.Calendar
                                 
                                 // A span of 0 marks a cell with no event beginning in it.
                                 colSpan.Add(0);
-                                type.Add("");
-                                duration.Add("");
+                                descriptions.Add("");
+                                timeRanges.Add("");
                                 cellColor.Add(Color.Transparent);
                             }
                         }
@@ -251,7 +246,7 @@ namespace MinervaLib.Calendar
                         // Rows are written only at slots where some event starts or ends, so quiet
                         // slots leave no rows.
                         if(someoneStartsHere || someoneEndsHere)
-                        pdf.AddRow(type, duration, firstColumnCellText: null, colSpan, cellColor, "SecondaryText");
+                        pdf.AddRow(descriptions, timeRanges, firstColumnCellText: null, colSpan, cellColor, "SecondaryText");
                     }
 
                     date += TimeSpan.FromDays(7);
