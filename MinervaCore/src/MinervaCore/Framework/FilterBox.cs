@@ -13,7 +13,7 @@ namespace MinervaCore.Framework
     {
         private TextBox m_textBox;
      
-        const int m_notificationDelayMiliseconds = 500;
+        const int NotificationDelayMilliseconds = 500;
         private Task m_notificationTask;
         private DateTime m_lastTextChangeTime = DateTime.Now;
 
@@ -46,7 +46,7 @@ namespace MinervaCore.Framework
         {
             // Polls every 100 ms, so the callback fires between 500 and about 600 ms after the
             // last change.
-            while ((DateTime.Now - m_lastTextChangeTime).TotalMilliseconds < m_notificationDelayMiliseconds)
+            while ((DateTime.Now - m_lastTextChangeTime).TotalMilliseconds < NotificationDelayMilliseconds)
             {
                 await Task.Delay(100);
             }

@@ -152,7 +152,6 @@ namespace Minerva.Controls.Login
                 string msg = "Data successfully downloaded from WebUntis";
                 MainWindow.GetInstance().SetStatus(msg);
                 Api.Logger.LogInfoMessage(CheckLicense.UserEmail(), msg);
-                MainWindow.GetInstance().SetStatus(msg);
 
                 return timeTable;
             }
